@@ -1,10 +1,13 @@
 using ExamBook.Code;
 using ExamBook.Properties;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Utils;
+using SixLabors.ImageSharp.PixelFormats;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +39,7 @@ namespace CreatePdf
 
         public void Start()
         {
+            ImageSource.ImageSourceImpl = new ImageSharpImageSource<Rgba32>();
             Document document = new Document();
             document.Info.Author = "PETROV P.P.";
 
@@ -47,7 +51,7 @@ namespace CreatePdf
             MyTables(document);
 
             // Render document
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true, PdfFontEmbedding.Default);
+            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true);
             renderer.Document = document;
             renderer.RenderDocument();
             // Save writes over any existing file with this name.
@@ -58,7 +62,7 @@ namespace CreatePdf
         {
             Section section = document.AddSection();
             section.PageSetup.PageFormat = PageFormat.A4;
-            section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Portrait;
+            section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Portrait;
             // Unitless values are points. The colour layout has a narrower left margin, so the
             // table widens its theme column in colour mode to fill the extra space.
             section.PageSetup.TopMargin = 20;
@@ -79,11 +83,11 @@ namespace CreatePdf
 
             if (settings.isColor)
             {
-                image = section.AddImage("Data/CoverImage.png");
+                image = section.AddImage(ImageSource.FromFile("Data/CoverImage.png"));
             }
             else
             {
-                image = section.AddImage("Data/CoverImage1.png");
+                image = section.AddImage(ImageSource.FromFile("Data/CoverImage1.png"));
             }
 
             image.Height = "3cm";
@@ -287,7 +291,7 @@ namespace CreatePdf
             row.Format.Font.Name = "Arial";
             row.Format.Font.Bold = true;
             row.Format.Font.Size = Unit.FromPoint(16);
-            row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             // Each header cell is indexed by column, so the two arrays must have the same length.
             if (widths.Length != headers.Length)
@@ -312,11 +316,11 @@ namespace CreatePdf
                     Image image = null;
                     if(settings.isColor)
                     {
-                        image = paragraph.AddImage("Data/Color.png");
+                        image = paragraph.AddImage(ImageSource.FromFile("Data/Color.png"));
                     }
                     else
                     {
-                        image = paragraph.AddImage("Data/Color1.png");
+                        image = paragraph.AddImage(ImageSource.FromFile("Data/Color1.png"));
                     }
 
                     image.LockAspectRatio = true;
@@ -342,7 +346,7 @@ namespace CreatePdf
                 row.Format.Font.Name = "Arial";
                 row.Format.Font.Bold = false;
                 row.Format.Font.Size = Unit.FromPoint(12);
-                row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Top;
+                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Top;
 
                 for (int i = 0; i < headers.Length; i++)
                 {

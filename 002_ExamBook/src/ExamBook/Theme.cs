@@ -55,4 +55,41 @@ namespace ExamBook
 		TextUnderline,
 		Comment
 	}
+
+	/// <summary>
+	/// Экраны (слои) окна экзамена
+	/// </summary>
+	internal enum StateScreen
+	{
+		Logotype,
+		Code,
+		Instruct,
+		Exam,
+		Confirm,
+		ErrorQuery,
+		ErrorExecuteServer,
+		InstructMSK,
+		ExamMSK,
+		QueryMSK,
+		Verdict,
+		ErrorQueryMSK,
+		ErrorExecuteServerMSK,
+		SecondPhaseMSK,
+		/// <summary>
+		/// Состояния строк ProgressGrid и ResultGrid: идёт экзамен (Exam) и разбор ошибок (ErrorQuery)
+		/// </summary>
+		TestState = Exam,
+		ErrorState = ErrorQuery
+	}
+
+	/// <summary>
+	/// Итог экзамена
+	/// </summary>
+	internal enum ExamResult
+	{
+		Failure,
+		Success,
+		Excellent,
+		MoreExam
+	}
 }

@@ -5,7 +5,6 @@ namespace ExamBook.Code
     using System.Windows.Controls;
     using System.Windows.Documents;
     using System.Windows.Forms;
-    using Configuration;
 
     public partial class FormSend : Form
     {
