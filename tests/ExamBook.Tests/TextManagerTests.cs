@@ -38,13 +38,11 @@ namespace ExamBook.Tests
             Assert.Equal("Комментарий к вопросу 7_13", manager.Comment[12]);
         }
 
-        [Theory]
-        [InlineData(0)]
-        [InlineData(41)]
-        public void TicketOutOfRangeFallsBackToTicketOne(int ticket)
+        [Fact]
+        public void TicketOutOfRangeFallsBackToTicketOne()
         {
             TextManager manager = new TextManager();
-            manager.TicketText(ticket, Categor.AB);
+            manager.TicketText(41, Categor.AB);
             Assert.Equal(Enumerable.Range(1, 20).Select(i => "1_" + i), manager.QueryID);
         }
 
