@@ -115,16 +115,11 @@ namespace ADOX
         }
 
         /// <summary>
-        /// Таблица создаётся с первым столбцом, пока их нет - только запоминается каталог
+        /// Таблица (ResultDB добавляет её без столбцов) создаётся в базе с первым столбцом
         /// </summary>
         public void Append(object Item)
         {
-            Table table = (Table)Item;
-            table.Appended = catalog;
-            List<Column> columns = new List<Column>(table.Columns.Items);
-            table.Columns.Items.Clear();
-            foreach (Column column in columns)
-                table.Columns.Append(column, column.Type, column.DefinedSize);
+            ((Table)Item).Appended = catalog;
         }
 
         public void Delete(object Item)
@@ -174,7 +169,7 @@ namespace ADOX
     internal class Columns
     {
         private readonly Table table;
-        internal readonly List<Column> Items = new List<Column>();
+        private readonly List<Column> items = new List<Column>();
 
         internal Columns(Table table)
         {
@@ -189,11 +184,11 @@ namespace ADOX
             Column column = (Column)Item;
             column.Type = Type;
             column.DefinedSize = DefinedSize;
-            Items.Add(column);
+            items.Add(column);
             if (table.Appended == null)
                 return;
             string definition = string.Format("[{0}] {1}", column.Name, Type == DataTypeEnum.adWChar ? "TEXT" : "SMALLINT");
-            table.Appended.Connection.Execute(Items.Count == 1
+            table.Appended.Connection.Execute(items.Count == 1
                 ? string.Format("CREATE TABLE [{0}] ({1})", table.Name, definition)
                 : string.Format("ALTER TABLE [{0}] ADD COLUMN {1}", table.Name, definition));
         }
