@@ -19,11 +19,7 @@ namespace System.Management
 
         public PropertyData this[string propertyName]
         {
-            get
-            {
-                PropertyData data;
-                return items.TryGetValue(propertyName, out data) ? data : new PropertyData();
-            }
+            get { return items[propertyName]; }
         }
 
         internal void Set(string propertyName, object value)
