@@ -4,7 +4,7 @@ using System.Windows.Media;
 
 namespace ExamBook
 {
-    //Таблица результата: строка на вопрос - билет (card_number), ответ пользователя, правильный ответ
+    //Таблица результата: строка на вопрос - номер вопроса, затем билет ("numbers_in_card_card"), ответ пользователя, правильный ответ
     class ResultGrid : Grid
     {
         const int columns = 3;

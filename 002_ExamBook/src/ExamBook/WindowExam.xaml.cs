@@ -270,7 +270,7 @@ namespace ExamBook
       for(int i = 0; i < listUserAnswer.Count; i++) {
         exam = task.GetTask(i);
         listCorrectAnswer[i] = (int)exam["right".ToUpper()];
-				ticket[i] = string.Format("{0}_{1}", exam["card".ToUpper()], exam["numbers_in_card".ToUpper()]);
+				ticket[i] = string.Format("{1}_{0}", exam["card".ToUpper()], exam["numbers_in_card".ToUpper()]);
 				bool choice = listUserAnswer[i] == listCorrectAnswer[i];
 				bool choiceZero = listUserAnswer[i] == 0;
 				if(!choice) {
