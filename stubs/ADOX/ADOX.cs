@@ -11,6 +11,7 @@ namespace ADODB
     {
         void Open(string ConnectionString, string UserID, string Password, int Options);
         void Close();
+        int State { get; }
     }
 
     internal interface Connection : _Connection
@@ -30,6 +31,14 @@ namespace ADODB
         public void Close()
         {
             Inner.Close();
+        }
+
+        /// <summary>
+        /// 1 (adStateOpen) - соединение открыто, 0 (adStateClosed) - нет
+        /// </summary>
+        public int State
+        {
+            get { return Inner != null && Inner.Inner.State == System.Data.ConnectionState.Open ? 1 : 0; }
         }
 
         internal void Execute(string sql)

@@ -17,7 +17,9 @@ namespace MyClock
         public int MaxTime
         {
             get { return maxTime; }
-            set { maxTime = value; }
+            // Оставшееся время сдвигается вместе с пределом, так что ElapsedTime не меняется,
+            // а ещё не запущенный отсчёт начнётся с нового предела и после Start.
+            set { time += (value - maxTime) * 60; maxTime = value; }
         }
 
         public string PreambleTime
@@ -89,8 +91,8 @@ namespace MyClock
             timer = new DispatcherTimer();
             timer.Tick += new EventHandler(timer_Tick);
             timer.Interval = TimeSpan.FromSeconds(1);
-            // Uses the default maxTime of 20, because property setters run after the constructor;
-            // Restart recomputes the time from the current MaxTime.
+            // Starts from the default maxTime of 20; the MaxTime setter, which runs after the
+            // constructor, moves the time to the new limit, and Restart recomputes it as well.
             time = maxTime * 60;
         }
 

@@ -538,8 +538,10 @@ namespace ExamBook
                         File.Copy(Path.Combine(dir, adr), Path.Combine(orderPath, adr));
                         answer = true;
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message, "Ошибка копирования заставки",
+                            MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
                 else if (dir != orderPath)
@@ -562,8 +564,10 @@ namespace ExamBook
                                 File.Copy(Path.Combine(dir, adr), Path.Combine(orderPath, adr));
                                 answer = true;
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                MessageBox.Show(ex.Message, "Ошибка копирования заставки",
+                                    MessageBoxButton.OK, MessageBoxImage.Error);
                             }
                         }
                     }
@@ -813,8 +817,8 @@ namespace ExamBook
                     break;
                 }
             }
-            // Запоминаем все задачи
-            if (records == null)
+            // Запоминаем все задачи (пустой список - БД не прочитана, читаем снова)
+            if (records == null || records.Length <= 0)
             {
                 records = GetAllTask().ToArray();
             }
@@ -1625,7 +1629,9 @@ namespace ExamBook
                 string tableName = resultDB.SaveResult(listTaskAttribute, hashtable);
                 Regex reg = new Regex(@"\d+");
                 MatchCollection matches = reg.Matches(tableName);
-                msg = String.Format("{0} {1}\n", "Попытка", int.Parse(matches[0].Value)) + msg;
+                // Пустое имя - попытка не сохранена, AddTable уже сообщил об ошибке
+                if (matches.Count > 0)
+                    msg = String.Format("{0} {1}\n", "Попытка", int.Parse(matches[0].Value)) + msg;
             }
             if (countAsk > 0)
             {
@@ -1877,7 +1883,7 @@ namespace ExamBook
             string[] array;
             DateTime date = DateTime.Today;
 
-            name = date.ToShortDateString();
+            name = date.ToString("dd.MM.yyyy");
             array = name.Split('.');
             name = array[2] + "_" + array[1] + "_" + array[0];
             name += "_" + DateTime.Now.Hour.ToString() + "_";

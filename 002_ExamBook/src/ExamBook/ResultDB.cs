@@ -112,7 +112,8 @@ namespace ExamBook
             catch { }
             finally
             {
-                ((_Connection)connection).Close();
+                if (connection != null && ((_Connection)connection).State != 0)
+                    ((_Connection)connection).Close();
             }
         }
         /// <summary>
@@ -205,8 +206,7 @@ namespace ExamBook
             }
             catch (Exception ex)
             {
-                // On failure an empty name is returned, and SaveResult then queries a table with
-                // no name.
+                // On failure an empty name is returned, and SaveResult then saves nothing.
                 System.Windows.Forms.MessageBox.Show(ex.Message.ToString());
                     return string.Empty;
 
@@ -261,6 +261,8 @@ namespace ExamBook
             // Each call creates a new table, so saving the same attempt twice gives two history
             // entries.
             string tableName = AddTable();
+            if (tableName == string.Empty)
+                return tableName;
             string constr = ConnectionString();
             OleDbConnection conn = new OleDbConnection(constr);
             // The table name comes from AddTable, not from the user, so no brackets or checks are
@@ -327,12 +329,18 @@ namespace ExamBook
             string strsql = string.Format("SELECT * FROM {0}", tableNamePDF);            
             DataTable dt = new DataTable();
             conn.Open();
-            using(OleDbDataAdapter adap = new OleDbDataAdapter(strsql, conn))
+            try
             {
-                adap.FillSchema(dt, SchemaType.Source);//获取表结构
-                adap.Fill(dt);
+                using(OleDbDataAdapter adap = new OleDbDataAdapter(strsql, conn))
+                {
+                    adap.FillSchema(dt, SchemaType.Source);//获取表结构
+                    adap.Fill(dt);
+                }
             }
-            conn.Close();
+            finally
+            {
+                conn.Close();
+            }
             List<Hashtable> listHashtable = new List<Hashtable>();
             Hashtable ht;
             foreach (DataRow dr in dt.Rows)

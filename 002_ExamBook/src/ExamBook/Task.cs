@@ -40,6 +40,8 @@ namespace ExamBook
         public void InitAll(Categor categor)
         {
             listTasks = FillTasks(categor);
+            if (listTasks == null) //Ошибка БД или нет задания билета - см. FillTasks
+                throw new InvalidOperationException("Задания экзамена не загружены из БД");
             idTasks = new List<int>();
             
             int length = listTasks.Count;

@@ -275,10 +275,9 @@ namespace ExamBook
 				bool choiceZero = listUserAnswer[i] == 0;
 				if(!choice) {
 					Counter++;
-					// Unanswered questions count as errors but stay out of the review list; only
-					// wrong answers can be reviewed.
-					if(!choiceZero)
-						listIndex.Add(i);
+					// Unanswered questions count as errors and are reviewed with the wrong
+					// answers, shown as "Без ответа".
+					listIndex.Add(i);
 				}
 				// null marks an unanswered cell, apart from right or wrong.
 				progressGrid.FillItem(i, choiceZero ? (bool?)null : choice);
@@ -838,8 +837,9 @@ namespace ExamBook
 			}
 			catch {
 				// A failed load clears the flag so keys are accepted again. The completed handler
-				// still runs and clears it too.
+				// still runs, clears it too and shows the load error.
 				fillTaskFlag = false;
+				throw;
 			}
 		}
 
@@ -848,7 +848,12 @@ namespace ExamBook
     /// built here and not in NewExam.
     /// </summary>
     private void backgroundWorkerTasks_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
-      if(checkFlagExamMSK.IsChecked.Value) {
+      if(e.Error != null) {
+        // Экзамен не начинается на незагруженных задачах: слой ошибки, выход клавишей Esc.
+        stateScreen = StateScreen.ErrorExecuteServer;
+        LayerVisible(stateScreen);
+      }
+      else if(checkFlagExamMSK.IsChecked.Value) {
         HelpBorderMSK.Visibility = Visibility.Visible;
         CommentBorderMSK.Visibility = Visibility.Collapsed;
         answerButton.Visibility = Visibility.Visible;

@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.Drawing;
 
 using System.Threading;
+using System.Runtime.CompilerServices;
 using System.IO;
 
 using Timer = System.Windows.Forms.Timer;
@@ -48,6 +49,7 @@ namespace ExamBook
 
             // Блокируем окно при запущенном видео
             this.Closing += WindowVideos_Closing;
+            this.Closed += WindowVideos_Closed;
         }
 
         private void InitializeBrowser()
@@ -99,8 +101,9 @@ namespace ExamBook
         }
         /// <summary>
         /// Runs on a worker thread; the early return makes repeated plays reuse one libvlc
-        /// instance.
+        /// instance. Synchronized, so two quick plays do not both create one.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void InitVlc()
         {
             if (vlcInstance != IntPtr.Zero)
@@ -158,6 +161,7 @@ namespace ExamBook
             panelHost.Refresh();          // сразу отрисовать фон
 
             // Запуск VLC в фоне
+            Panel panel = panelHost;
             Thread t = new Thread(() =>
             {
                 // Only libvlc_new runs off the UI thread; the player must be created on the UI
@@ -166,7 +170,10 @@ namespace ExamBook
 
                 this.Dispatcher.Invoke(() =>
                 {
-                    StartVlc(url);
+                    // Пока шла загрузка, пользователь мог вернуться к списку, закрыть окно или
+                    // запустить другое видео: тогда эта панель уже не показана и плеер не нужен.
+                    if (hostBrowser.Child == panel)
+                        StartVlc(url);
                 });
             });
 
@@ -299,6 +306,19 @@ namespace ExamBook
             {
                 e.Cancel = true; // запрещаем закрытие
                 btnBrowser_Click(null, null); // показываем браузер
+            }
+        }
+
+        /// <summary>
+        /// The libvlc instance lives as long as the window and is released when it closes.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
+        private void WindowVideos_Closed(object sender, EventArgs e)
+        {
+            if (vlcInstance != IntPtr.Zero)
+            {
+                VlcInterop.libvlc_release(vlcInstance);
+                vlcInstance = IntPtr.Zero;
             }
         }
 

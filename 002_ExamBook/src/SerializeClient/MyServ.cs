@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Net;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using WpfControlLibrary;
 
@@ -59,6 +61,7 @@ namespace SerializeClient
                 //Чтение объекта из ответа
                 requestStream = response.GetResponseStream();
                 bf = new BinaryFormatter();
+                bf.Binder = new DataTransportBinder();
                 data = (DataTransport)bf.Deserialize(requestStream);
             }
             catch
@@ -98,6 +101,21 @@ namespace SerializeClient
             catch
             {
                 data.Command = Command.RestartRequested;
+            }
+        }
+
+        /// <summary>
+        /// Из ответа сервиса читаются только DataTransport и типы его полей
+        /// </summary>
+        private sealed class DataTransportBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type type in new Type[] { typeof(DataTransport), typeof(Command), typeof(Hashtable) })
+                    if (typeName == type.FullName)
+                        return type;
+
+                throw new SerializationException();
             }
         }
     }

@@ -11,6 +11,8 @@ namespace ExamBook.Code
         private string regNumber = null;
         private TextBlock textBlock;
         private bool isNumber = false;
+        // Одна подсказка "Только цифры" на форму, а не новая на каждое нажатие
+        private System.Windows.Forms.ToolTip toolTip = new System.Windows.Forms.ToolTip();
 
         public string RegNumber
         {
@@ -62,29 +64,33 @@ namespace ExamBook.Code
             System.Drawing.Font font;
 
             // The handler runs on every repaint, so the focus calls below move the keyboard focus
-            // to the selected page's hosted element each time the tabs are redrawn.
+            // to the selected page's hosted element only while the focus is outside that page:
+            // a key box being typed in keeps it.
             if (e.Index == tabControl1.SelectedIndex)
             {
                 color_bkg = Color.LawnGreen;
-                // A new Font is created on every draw call, and the brush below is too; neither is
-                // disposed here.
+                // A new Font is created on every draw call, and the brush below is too; both are
+                // disposed once the tab is drawn.
                 font = new System.Drawing.Font(Font.Name, 14, FontStyle.Bold | FontStyle.Underline);
 
-                if (tabControl1.SelectedTab == tabPage1)
+                if (!tabControl1.SelectedTab.ContainsFocus)
                 {
-                    hostSMS.Focus();
-                }
-                else if (tabControl1.SelectedTab == tabPage2)
-                {
-                    hostCoupon.Focus();
-                }
-                else if (tabControl1.SelectedTab == tabPage3)
-                {
-                    hostHELP.Focus();
-                }
-                else if (tabControl1.SelectedTab == tabPage4)
-                {
-                    hostWeb.Focus();
+                    if (tabControl1.SelectedTab == tabPage1)
+                    {
+                        hostSMS.Focus();
+                    }
+                    else if (tabControl1.SelectedTab == tabPage2)
+                    {
+                        hostCoupon.Focus();
+                    }
+                    else if (tabControl1.SelectedTab == tabPage3)
+                    {
+                        hostHELP.Focus();
+                    }
+                    else if (tabControl1.SelectedTab == tabPage4)
+                    {
+                        hostWeb.Focus();
+                    }
                 }
             }
             else
@@ -105,6 +111,8 @@ namespace ExamBook.Code
             paddedBounds.Offset(1, yOffset);
 
             TextRenderer.DrawText(e.Graphics, tp.Text, font, paddedBounds, tp.ForeColor);
+            font.Dispose();
+            backgroundBrush.Dispose();
         }
 
         private void tabControl1_Selecting(object sender, System.Windows.Forms.TabControlCancelEventArgs e)
@@ -274,7 +282,7 @@ namespace ExamBook.Code
                 // it will be blocked here.
                 e.Handled = true;
                 // Show a ToolTip
-                System.Windows.Forms.ToolTip tt = new System.Windows.Forms.ToolTip();
+                System.Windows.Forms.ToolTip tt = this.toolTip;
                 tt.IsBalloon = true;
                 tt.ForeColor = Color.Magenta;
                 tt.BackColor = Color.LightGoldenrodYellow;
@@ -292,7 +300,7 @@ namespace ExamBook.Code
             {
                 e.Handled = true;
                 // Show a ToolTip
-                System.Windows.Forms.ToolTip tt = new System.Windows.Forms.ToolTip();
+                System.Windows.Forms.ToolTip tt = this.toolTip;
                 tt.IsBalloon = true;
                 tt.ForeColor = Color.Magenta;
                 tt.BackColor = Color.LightGoldenrodYellow;
