@@ -13,7 +13,7 @@ namespace ExamBook
         StateScreen stateScreen;
         public StateScreen StateScreen { set { stateScreen = value; } get { return stateScreen; } }
 
-        void BeginInit()
+        void InitItems()
         {
             //Начальная отрисовка
             backgroundColor = Brushes.White;
@@ -25,7 +25,7 @@ namespace ExamBook
         }
         public void Add(int length)
         {
-            BeginInit();
+            InitItems();
             
             int len = Children.Count;
             for (int i = len; i < (len + length); i++)
