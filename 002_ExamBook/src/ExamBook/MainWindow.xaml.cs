@@ -41,7 +41,7 @@ namespace ExamBook
         #region Private_Members_Of_MainWindow
 
         UserSettings settings = new UserSettings();
-        ExamBook.Properties.Settings settings1 = new Properties.Settings();
+        ExamBook.Properties.Settings reportSettings = new Properties.Settings();
         int maxFontSize;
         int minFontSize = 6;
         bool isAdmin;
@@ -473,7 +473,7 @@ namespace ExamBook
             }
             // Получаем ссылку на изображение обложки
             bool answer = false;
-            System.Windows.Forms.FileDialog ofd = new System.Windows.Forms.OpenFileDialog();
+            System.Windows.Forms.OpenFileDialog ofd = new System.Windows.Forms.OpenFileDialog();
             ofd.Title = "Выбрать заставку";
             ofd.Filter = String.Format("{0}{1}|{2}|{3}|{4}|{5}|{6}|{7}",
                 "", "JPEG File Interchange Format (*.jpg)|*.jpg;*.jpeg",
@@ -489,8 +489,8 @@ namespace ExamBook
             ofd.FilterIndex = ext == "jpg" || ext == "jpeg" ? 1 : ext == "png" ? 2 :
                 ext == "bmp" ? 3 : (ext == "tif" || ext == "tiff") ? 4 :
                 ext == "gif" ? 5 : ext == "pcx" ? 6 : 1;
-            ((System.Windows.Forms.OpenFileDialog)ofd).ShowReadOnly = true;
-            ((System.Windows.Forms.OpenFileDialog)ofd).ReadOnlyChecked = true;
+            ofd.ShowReadOnly = true;
+            ofd.ReadOnlyChecked = true;
             ofd.SupportMultiDottedExtensions = false;
 
             string orderPath = System.Windows.Forms.Application.StartupPath.Trim() + @"\Data";
@@ -510,17 +510,17 @@ namespace ExamBook
             if (selected)
             {
                 string ext1 = new FileInfo(adr).Extension;
-                string[] fls = Directory.GetFiles(orderPath, "*" + ext1);
-                for (int i = 0; i < fls.Length; i++)
+                string[] files = Directory.GetFiles(orderPath, "*" + ext1);
+                for (int i = 0; i < files.Length; i++)
                 {
-                    fls[i] = new FileInfo(fls[i]).Name;
+                    files[i] = new FileInfo(files[i]).Name;
                 }
-                bool fla = false;
-                for (int i = 0; i < fls.Length; i++)
+                bool sameName = false;
+                for (int i = 0; i < files.Length; i++)
                 {
-                    if (String.Equals(fls[i], adr))
+                    if (String.Equals(files[i], adr))
                     {
-                        fla = true;
+                        sameName = true;
                         break;
                     }
                 }
@@ -530,7 +530,7 @@ namespace ExamBook
                     // Устанавливаем, как новую обложку
                     answer = true;
                 }
-                else if (dir != orderPath && !fla)
+                else if (dir != orderPath && !sameName)
                 {
                     // Копируем рисунок в каталог обложек
                     try
@@ -548,7 +548,7 @@ namespace ExamBook
                 {
                     // Одноименной рисунок уже существует в каталоге обложек
                     // Заменим его другим, который имеет такое же имя в другом каталоге
-                    if (fla)
+                    if (sameName)
                     {
                         string error = String.Format("{0}\n{1}\n{2}",
                             "Файл заставки с таким именем ",
@@ -577,7 +577,7 @@ namespace ExamBook
             {
                 try
                 {
-                    settings.LogotypeUser = (ofd as System.Windows.Forms.OpenFileDialog).SafeFileName;
+                    settings.LogotypeUser = ofd.SafeFileName;
                     settings.Save();
                     ViewLogotypeUser(settings.LogotypeUser);
                 }
@@ -655,8 +655,7 @@ namespace ExamBook
             image.Source = null;
             TextResult.Visibility = Visibility.Collapsed;
             cbHistory.Visibility = Visibility.Collapsed;
-            FlowDocument doc = null;
-            doc = (FlowDocument)rtb.TryFindResource("helpTasksBegin");
+            FlowDocument doc = (FlowDocument)rtb.TryFindResource("helpTasksBegin");
             if (doc != null)
             {
                 rtb.Document = doc;
@@ -677,7 +676,7 @@ namespace ExamBook
                 themeName.Text = String.Format("Тема {0}: \"{1}\"", numTheme, headers[numTheme]);
                 pin.Source = new BitmapImage(new Uri("Source/pin.gif", UriKind.RelativeOrAbsolute));
             }
-            btnApple.Focus();
+            btnApply.Focus();
         }
 
         private void SectionTask_Click(object sender, RoutedEventArgs e)
@@ -948,7 +947,7 @@ namespace ExamBook
             if (e.ChangedButton == MouseButton.Left)
             {
                 // Кликнули после вывода справки?
-                bool fla = stateDocument == StateDocument.Comment;
+                bool afterComment = stateDocument == StateDocument.Comment;
                 if (stateDocument != StateDocument.Text)
                 {
                     stateDocument = StateDocument.Text;
@@ -957,7 +956,7 @@ namespace ExamBook
                 {
                     stateDocument = StateDocument.TextUnderline;
                 }
-                if (fla)
+                if (afterComment)
                 {
                     // Выбор 2-й раз по очереди за справкой
                     rtb.FontSize = maxFontSize;
@@ -1109,10 +1108,10 @@ namespace ExamBook
             Bold bold = new Bold(run);
             bold.Foreground = Brushes.Red;
             paragraph.Inlines.Add(bold);
-            paragraph.Inlines.Add("  " + record["comment".ToUpper()].ToString());
+            paragraph.Inlines.Add("  " + record["COMMENT"].ToString());
             paragraph.Inlines.Add(new LineBreak());
             paragraph.Inlines.Add(new LineBreak());
-            run = new Run("Правильный ответ: " + record["right".ToUpper()].ToString());
+            run = new Run("Правильный ответ: " + record["RIGHT"].ToString());
             bold = new Bold(run);
             bold.Foreground = Brushes.Green;
             paragraph.Inlines.Add(bold);
@@ -1214,8 +1213,7 @@ namespace ExamBook
         private void ShowListThemes(object sender, RoutedEventArgs e)
         {
             // Запоминаем оригинальные заголовки тем
-            Hashtable headerOriginal = new Hashtable();
-            headerOriginal = headers.Clone() as Hashtable;
+            Hashtable headerOriginal = headers.Clone() as Hashtable;
             // Добавляем всем темам
             headerOriginal.Add("0", "Все темы");
 
@@ -1290,7 +1288,7 @@ namespace ExamBook
 
         private void showListThemes_Closed(object sender, EventArgs e)
         {
-            btnApple.Focus();
+            btnApply.Focus();
         }
         #endregion
 
@@ -1505,22 +1503,22 @@ namespace ExamBook
             {
                 // Переходим к следующей задачи, которая еще не решена
                 i = listTask.SelectedIndex;
-                bool fla = false;
+                bool solved = false;
                 do
                 {
                     i++;
                     i = (i < listTask.Items.Count) ? i : 0;
-                    fla = false;
+                    solved = false;
                     foreach (TaskAttribute item1 in listTaskAttribute)
                     {
                         if (item1.index == i)
                         {
-                            fla = true;
+                            solved = true;
                             break;
                         }
                     }
                 }
-                while (fla);
+                while (solved);
 
                 listTask.SelectedIndex = i;
                 listTask.ScrollIntoView(listTask.SelectedItem);
@@ -1585,13 +1583,13 @@ namespace ExamBook
                         minIndex = Math.Min(item.index, minIndex);
                     }
                 }
-                if (percent <= settings1.limitLower)
+                if (percent <= reportSettings.limitLower)
                 {
                     TextResult.Background = Brushes.Red;
                     TextResult.Foreground = Brushes.White;
                 }
-                else if (percent > settings1.limitLower &&
-                       percent <= settings1.limitMiddle)
+                else if (percent > reportSettings.limitLower &&
+                       percent <= reportSettings.limitMiddle)
                 {
                     TextResult.Background = Brushes.Yellow;
                     TextResult.Foreground = Brushes.Black;
@@ -1605,22 +1603,22 @@ namespace ExamBook
             if (!historyFlag && listTaskAttribute.Count > 0)
             {
                 // Регистрация результатов в базе данных
-                string categorityName = categoryName;
+                string categoryTitle = categoryName;
                 if (categoryName is String)
                 {
                     switch (categoryName)
                     {
                         case "All":
-                            categorityName = "AB+CD";
+                            categoryTitle = "AB+CD";
                             break;
                         case "OnlyCD":
-                            categorityName = "Только CD";
+                            categoryTitle = "Только CD";
                             break;
                     }
                 }
                 // Записываем результаты в таблицу
                 string themeTest = themeName.Text.Replace("\"", "") +
-                    String.Format(" ({0})", categorityName);
+                    String.Format(" ({0})", categoryTitle);
                 Hashtable hashtable = new Hashtable();
                 hashtable.Add("theme", themeTest);
                 hashtable.Add("count", countAsk);
@@ -1660,8 +1658,8 @@ namespace ExamBook
 
         private void ExamThemeStart(bool historyFlag)
         {
-            bool fla = btnExamTheme.IsChecked.Value;
-            if (fla)
+            bool examMode = btnExamTheme.IsChecked.Value;
+            if (examMode)
             {
                 // Режим предэкзамена
                 borderExamThemeLeft.BorderBrush = Brushes.Red;
@@ -1678,7 +1676,7 @@ namespace ExamBook
             if (!fillThemeFlag)
             {
                 // Ошибка в FillTask
-                btnExamTheme.IsChecked = fla = false;
+                btnExamTheme.IsChecked = examMode = false;
                 borderExamThemeRight.BorderBrush = this.BorderBrush;
                 borderExamThemeLeft.BorderBrush = this.BorderBrush;
                 fillThemeFlag = true;
@@ -1686,8 +1684,8 @@ namespace ExamBook
             // Должно быть так:
             // btnExamTheme.IsChecked == false - кнопки доступны
             // btnExamTheme.IsChecked == true - кнопки недоступны
-            btnApple.IsEnabled = cbCategory.IsEnabled = btnTheme.IsEnabled = !fla;
-            mainMenu.IsEnabled = !fla;
+            btnApply.IsEnabled = cbCategory.IsEnabled = btnTheme.IsEnabled = !examMode;
+            mainMenu.IsEnabled = !examMode;
         }
 
         private void DockPanelLeft_MouseEnter(object sender, MouseEventArgs e)
