@@ -127,12 +127,13 @@ namespace ExamBook
 			int counterErrorGeneral = 0;
 			for(int i = 0; i < user.Length; i++) {
 				exam = task.GetTask(i);
-				correct[i] = (int)exam["right".ToUpper()];
+				correct[i] = (int)exam["RIGHT"];
 				// For the running check an unanswered question counts as correct. Only answers
 				// already given can end the exam early.
 				if(user[i] == 0)
 					user[i] = correct[i];
-				counterErrorGeneral = user[i] != correct[i] ? ++counterErrorGeneral : counterErrorGeneral;
+				if(user[i] != correct[i])
+					counterErrorGeneral++;
 			}
 			if(manualTicketMode.IsChecked.Value) {
 				// Manual tickets have no extra questions and no block rule; up to 2 errors pass.
@@ -153,8 +154,8 @@ namespace ExamBook
 					if(user[i] != correct[i])
 						counterError[i / n]++;
 				}
-				int counterSum = counterError.Select(unit => unit).Sum();
-				int counterMax = counterError.Select(unit => unit).Max();
+				int counterSum = counterError.Sum();
+				int counterMax = counterError.Max();
 				// The exam fails on more than 2 errors in total or on 2 errors in one block.
 				// Errors at 3, 8 and 12 fail on the total; errors at 5 and 7 fail on the block.
 				return counterSum > 2 || counterMax >= 2 ? ExamResult.Failure : ExamResult.Success;
@@ -169,7 +170,7 @@ namespace ExamBook
 			// filled with zeros when a ticket starts.
 			for(int i = 0; i < listUserAnswer.Count; i++) {
 				exam = task.GetTask(i);
-				listCorrectAnswer[i] = (int)exam["right".ToUpper()];
+				listCorrectAnswer[i] = (int)exam["RIGHT"];
 			}
 			if(morecount > 0) {
 				// In the extra round the elapsed time goes to elapsed2, keeping the first round's
@@ -178,7 +179,6 @@ namespace ExamBook
 				int[] usermore = new int[morecount];
 				listUserAnswer.CopyTo(20, usermore, 0, morecount);
 				int[] listCA = new int[morecount];
-				listUserAnswer.CopyTo(20, usermore, 0, morecount);
 				listCorrectAnswer.CopyTo(20, listCA, 0, morecount);
 				for(int i = 0; i < morecount; i++) {
 					if(usermore[i] != listCA[i])
@@ -199,8 +199,8 @@ namespace ExamBook
 					counterZero[i / n]++;
 				}
 			}
-			int counterSum1 = counterZero.Select(unit => unit).Sum();
-			int counterMax1 = counterZero.Select(unit => unit).Max();
+			int counterSum1 = counterZero.Sum();
+			int counterMax1 = counterZero.Max();
 			if(counterSum1 > 2 || counterMax1 >= 2)
 				return ExamResult.Failure;
 
@@ -210,8 +210,8 @@ namespace ExamBook
 					tasksError.Add(i);
 				}
 			}
-			counterSum1 = counterError.Select(unit => unit).Sum();	//Счетчик количества замечаний (ошибок)
-			counterMax1 = counterError.Select(unit => unit).Max();	//Максимальный счетчик замечаний по блокам
+			counterSum1 = counterError.Sum();	//Счетчик количества замечаний (ошибок)
+			counterMax1 = counterError.Max();	//Максимальный счетчик замечаний по блокам
 
 			// Excellent only when all 20 are answered and correct. The blank check above has
 			// already failed a run with too many blanks.
@@ -269,8 +269,8 @@ namespace ExamBook
 			int Counter = 0;
       for(int i = 0; i < listUserAnswer.Count; i++) {
         exam = task.GetTask(i);
-        listCorrectAnswer[i] = (int)exam["right".ToUpper()];
-				ticket[i] = string.Format("{1}_{0}", exam["card".ToUpper()], exam["numbers_in_card".ToUpper()]);
+        listCorrectAnswer[i] = (int)exam["RIGHT"];
+				ticket[i] = string.Format("{1}_{0}", exam["CARD"], exam["NUMBERS_IN_CARD"]);
 				bool choice = listUserAnswer[i] == listCorrectAnswer[i];
 				bool choiceZero = listUserAnswer[i] == 0;
 				if(!choice) {
@@ -287,10 +287,10 @@ namespace ExamBook
 			var run = new Run("Подсказка: ");
 			run.Foreground = new SolidColorBrush(Colors.Red);
 			instructBottom.Inlines.Add(new Bold(run));
-			var string0 = string.Format("  {0}\n{1} {2}",
+			var hint = string.Format("  {0}\n{1} {2}",
 				"Показать или скрыть СПРАВКУ можно клавишей \"Enter\".",
         "Переход к следующей ошибке клавишами \"стрелок\"", "или клавишами \"+\" и \"-\".");
-			instructBottom.Inlines.Add(new Run(string0));
+			instructBottom.Inlines.Add(new Run(hint));
 			if(manualTicketMode.IsChecked.Value) {
         // Manual tickets are graded on the raw error count: 0 is excellent, 1 or 2 pass, 3 or more
         // fail.
@@ -402,8 +402,8 @@ namespace ExamBook
 							fillTaskFlag = true;
 							fillTasks.IsIndeterminate = true;
 							LayerVisible(stateScreen);
-              var examResult = NewExam();
-              backgroundWorkerTasks.RunWorkerAsync(examResult);
+              var categor = NewExam();
+              backgroundWorkerTasks.RunWorkerAsync(categor);
             }
             else if(stateScreen == StateScreen.Instruct) {
 							stateScreen = StateScreen.Exam;
@@ -414,10 +414,10 @@ namespace ExamBook
 							var run = new Run("Подсказка: ");
 							run.Foreground = new SolidColorBrush(Colors.Red);
 							instructBottom.Inlines.Add(new Bold(run));
-							string string0 = string.Format("  {0} {1}\n{2} {3}",
+							string hint = string.Format("  {0} {1}\n{2} {3}",
 								"Введите правильный ответ", "нажатием клавиши с нужной цифрой.",
 								"Пропустить задачу можно клавишами \"стрелок\"", "или клавишами \"+\" и \"-\"");
-							instructBottom.Inlines.Add(new Run(string0));
+							instructBottom.Inlines.Add(new Run(hint));
 							ViewDataChanged();
 							LayerVisible(stateScreen);
 						}
@@ -487,7 +487,7 @@ namespace ExamBook
 						// The answer count is the number of non-blank ANSWERn fields before the
 						// first blank one, at most 5. A digit above that count is ignored.
 						for(k = 0; k < 5; k++) {
-							string keyAnswer = string.Format("answer".ToUpper() + "{0}", k + 1);
+							string keyAnswer = string.Format("ANSWER{0}", k + 1);
 							string ka = exam[keyAnswer].ToString().Trim();
 							if(ka == string.Empty)
 								break;
@@ -832,8 +832,8 @@ namespace ExamBook
 		private void backgroundWorkerTasks_DoWork(object sender, DoWorkEventArgs e)
 		{
 			try {
-        var examResult = (Categor)e.Argument;
-			  task.InitAll(examResult);
+        var categor = (Categor)e.Argument;
+			  task.InitAll(categor);
 			}
 			catch {
 				// A failed load clears the flag so keys are accepted again. The completed handler
@@ -970,8 +970,8 @@ namespace ExamBook
 				fillTaskFlag = true;
 				fillTasks.IsIndeterminate = true;
 				LayerVisible(stateScreen);
-				Categor examResult = NewExam();					
-				backgroundWorkerTasks.RunWorkerAsync(examResult);
+				Categor categor = NewExam();					
+				backgroundWorkerTasks.RunWorkerAsync(categor);
 			}
 			e.Handled = true;
 			(sender as Hyperlink).Focusable = false;
@@ -983,17 +983,17 @@ namespace ExamBook
 			}
 		}
 
-		private void Hyperlink8_Click(object sender, RoutedEventArgs e)
+		private void HyperlinkF8_Click(object sender, RoutedEventArgs e)
 		{
 			Close();
 		}
 		private int SelectCursor { get; set; }
 		private int SelectMouseCell { get; set; } 
-		private void ContextBorder(MyBorder border, int counter0, MyBorder[] borders, int i) {
+		private void ContextBorder(MyBorder border, int existingCount, MyBorder[] borders, int i) {
 			var textBlock = new TextBlock();
 			textBlock.FontSize = 14;
 			textBlock.Margin = new Thickness(0, 0, 2, 0);
-			textBlock.Text = (counter0 + i + 1).ToString();
+			textBlock.Text = (existingCount + i + 1).ToString();
 			textBlock.Width = 20;
 			textBlock.TextAlignment = System.Windows.TextAlignment.Center;
 			var dockPanel = new DockPanel();
@@ -1002,7 +1002,7 @@ namespace ExamBook
 			StackPanel stackPanel = new StackPanel();
 			var image = new Image ();
 			image.Stretch = System.Windows.Media.Stretch.Uniform;
-			image.Source = task.GetImageMSK(task.ListTasks[counter0 + i]);
+			image.Source = task.GetImageMSK(task.ListTasks[existingCount + i]);
 			stackPanel.Children.Add(image);
 			if(image.Source == null) {
 				stackPanel.VerticalAlignment = VerticalAlignment.Center;
@@ -1017,7 +1017,7 @@ namespace ExamBook
 			rtb.ContextMenu.Visibility = Visibility.Hidden;
 			rtb.BorderThickness = new Thickness(0);
 			rtb.Margin = new Thickness(0, 0, 20, 0);
-			rtb.Document = task.GetTextQueryMSK(task.ListTasks[counter0 + i]);
+			rtb.Document = task.GetTextQueryMSK(task.ListTasks[existingCount + i]);
 			border.QueryRTB = rtb;
 			stackPanel.Children.Add(rtb);
 			dockPanel.Children.Add(textBlock);
@@ -1047,11 +1047,11 @@ namespace ExamBook
 			border.Child = canvas;
 			// The cell keeps the correct answer and ticket numbers so grading never has to go back
 			// to the task table.
-			Hashtable hash = task.ListTasks[counter0 + i];
-			border.RightAnswer = (int)hash["right".ToUpper()];
-			border.NumTicket = (int)hash["card".ToUpper()];
-			border.NumQuery = (int)hash["numbers_in_card".ToUpper()];
-			borders[counter0 + i] = border;
+			Hashtable hash = task.ListTasks[existingCount + i];
+			border.RightAnswer = (int)hash["RIGHT"];
+			border.NumTicket = (int)hash["CARD"];
+			border.NumQuery = (int)hash["NUMBERS_IN_CARD"];
+			borders[existingCount + i] = border;
 		}
 
 		private void AddGridMSK(params System.Windows.Media.SolidColorBrush[] borderColors) {
@@ -1059,21 +1059,21 @@ namespace ExamBook
 			// give 20 cells.
 			int queryCount = rootGrid.Rows * borderColors.Length; //5 * 4   						
 			MyBorder border = null;
-			int counter0 = rootGrid.Children.Count;
+			int existingCount = rootGrid.Children.Count;
 			// The grid never grows past 30 cells: 20 base questions plus at most two extra blocks
 			// of 5.
-			if(counter0 + queryCount > 30)
+			if(existingCount + queryCount > 30)
 				return;
-			int index1 = 0;
+			int selectedHorizontal = 0;
 			// The array is indexed by IndexHorizontal, so existing cells are put back by that
 			// index and new ones fill the tail, whatever order rootGrid held them in.
-			var borders = new MyBorder[counter0 + queryCount];
-			if(counter0 > 0) {
-				for(int i = 0; i < counter0; i++) {
+			var borders = new MyBorder[existingCount + queryCount];
+			if(existingCount > 0) {
+				for(int i = 0; i < existingCount; i++) {
 					border = rootGrid.Children[i] as MyBorder;
 					borders[border.IndexHorizontal] = border;
 					if(border.IndexVertical == SelectCursor)
-						index1 = border.IndexHorizontal;
+						selectedHorizontal = border.IndexHorizontal;
 				}
 			}
 			else {
@@ -1081,14 +1081,14 @@ namespace ExamBook
 			}
 			for(int i = 0; i < queryCount; i++) {
 				border = new MyBorder();
-				border.IndexHorizontal = i + counter0;
+				border.IndexHorizontal = i + existingCount;
 				border.Background = System.Windows.Media.Brushes.White;
 				border.BorderThickness = new Thickness(2);
 				border.CornerRadius = new CornerRadius(5);
 				border.MouseDown += new System.Windows.Input.MouseButtonEventHandler(border_MouseDown);
 				border.MouseEnter += new System.Windows.Input.MouseEventHandler(border_MouseEnter);
 				border.MouseLeave += new System.Windows.Input.MouseEventHandler(border_MouseLeave);
-				ContextBorder(border, counter0, borders, i);
+				ContextBorder(border, existingCount, borders, i);
 				var borderProgress = new Border();
         border.BorderProgress = borderProgress;
 				borderProgress.Margin = new Thickness(5, 5, 0, 20);
@@ -1098,7 +1098,7 @@ namespace ExamBook
 				ProgressGridMSK.Children.Add(borderProgress);
 			}
 			int rows = rootGrid.Rows;
-			int columns = (counter0 + queryCount) / rows;
+			int columns = (existingCount + queryCount) / rows;
 			rootGrid.Children.Clear();
 			for(int i = 0; i < rows; i++) {
 				for(int j = 0; j < columns; j++) {
@@ -1123,20 +1123,20 @@ namespace ExamBook
 					rootGrid.Children.Add(border); 
 				}					
 			}
-			if(counter0 > 0) {
+			if(existingCount > 0) {
 				foreach(MyBorder b in rootGrid.Children) {
-					if(b.IndexHorizontal == index1) {
+					if(b.IndexHorizontal == selectedHorizontal) {
 						SelectCursor = b.IndexVertical;
 						break;
 					}
 				}
 			}
-			// The cursor ends on child counter0 / rows. With 20 existing cells and 5 rows that is
-			// child 4, the top cell of the first added column. This overrides the position
+			// The cursor ends on child existingCount / rows. With 20 existing cells and 5 rows that
+			// is child 4, the top cell of the first added column. This overrides the position
 			// restored just above.
-			border = rootGrid.Children[counter0 / rows] as MyBorder;
+			border = rootGrid.Children[existingCount / rows] as MyBorder;
 			Select(border);
-			SelectCursor = counter0 / rows;
+			SelectCursor = existingCount / rows;
 			SelectMouseCell = SelectCursor;
 		}								
 		private void border_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) {
@@ -1573,15 +1573,15 @@ namespace ExamBook
     /// </summary>
     private void CheckAbortMSK() {
       int counterGeneral = rootGrid.Children.Count;
-      int ia = counterGeneral > 20 ? 20 : 0;
+      int roundStart = counterGeneral > 20 ? 20 : 0;
       int count = 0;
 			foreach(MyBorder m in rootGrid.Children) {
-        if(m.IndexHorizontal >= ia && m.UserAnswer != 0)
+        if(m.IndexHorizontal >= roundStart && m.UserAnswer != 0)
           count++;
       }
       // count below the round size means questions are still open. The round then stops early only
       // if the running check is enabled and reports failure.
-      if(count < (counterGeneral - ia)) { 
+      if(count < (counterGeneral - roundStart)) { 
         if(!currentCheckErrorFlag.IsChecked.Value)
           return;
         var examResult = CurrentCheckErrorMSK();
@@ -1602,14 +1602,14 @@ namespace ExamBook
         return ExamResult.Success;
       }
       else {
-        int[] x = new int[4];
+        int[] counterError = new int[4];
         int n = 5;
         foreach(MyBorder m in rootGrid.Children) {
           if((m.UserAnswer != 0) && (m.UserAnswer != m.RightAnswer)) 
-            x[m.IndexHorizontal / n]++;
+            counterError[m.IndexHorizontal / n]++;
         }
-        int sum = x.Select(u => u).Sum();
-        int max = x.Select(u => u).Max();
+        int sum = counterError.Sum();
+        int max = counterError.Max();
         // Manual tickets skip the per-block rule and allow up to 2 wrong answers in total.
         // Unanswered cells are not counted here.
         return sum <= 2 && (manualTicketMode.IsChecked.Value || max < 2) ? ExamResult.Success : ExamResult.Failure;
@@ -1633,34 +1633,34 @@ namespace ExamBook
       }
       else {
         elapsed1 = clockMSK1.ElapsedTime;
-        var x = new int[4];
-        var x1 = new int[4];
+        var counterError = new int[4];
+        var counterZero = new int[4];
         int n = 5;
         foreach(MyBorder m in rootGrid.Children) {
           if(m.UserAnswer == 0) 
-            x1[m.IndexHorizontal / n]++;
+            counterZero[m.IndexHorizontal / n]++;
         }
-        int sum1 = x1.Select(u => u).Sum();
-        int max1 = x1.Select(u => u).Max();
+        int sum1 = counterZero.Sum();
+        int max1 = counterZero.Max();
         if(sum1 > 2 || max1 >= 2)
           return ExamResult.Failure;
         foreach(MyBorder m in rootGrid.Children) {
           if(m.UserAnswer != m.RightAnswer) 
-            x[m.IndexHorizontal / n]++;
+            counterError[m.IndexHorizontal / n]++;
         }
-        sum1 = x.Select(u => u).Sum();
-        max1 = x.Select(u => u).Max();
+        sum1 = counterError.Sum();
+        max1 = counterError.Max();
         if(sum1 <= 0)
           return ExamResult.Excellent;
         if(sum1 > 2 || max1 >= 2)
           return ExamResult.Failure;
-        int countZoosh = task.MoreTasks(x);
+        int countMore = task.MoreTasks(counterError);
         // One colour is taken per block that had an error, so this sizing relies on MoreTasks
         // returning exactly 5 extra questions per such block.
-        var colors = new System.Windows.Media.SolidColorBrush[countZoosh / 5];
+        var colors = new System.Windows.Media.SolidColorBrush[countMore / 5];
         index = 0;
-        for(int i = 0; i < x.Length; i++) {
-          if(x[i] == 0)
+        for(int i = 0; i < counterError.Length; i++) {
+          if(counterError[i] == 0)
             continue;
           colors[index++] = borderColors[i];
         }
