@@ -90,8 +90,7 @@ namespace ExamBook
         //Заполнить Hashtable из БД
         List<Hashtable> FillTasks(Categor categor)
         {
-            List<string> numbersIn = null;
-            numbersIn = NumericGenCrypto(newOrderMode);
+            List<string> numbersIn = NumericGenCrypto(newOrderMode);
 
             //Выбор экземпляров по запросу
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(connStrTaskDB);
@@ -280,10 +279,10 @@ namespace ExamBook
 
             List list = new List();
             list.MarkerStyle = TextMarkerStyle.Decimal;
-            int index2 = 0;
-            while (index2 < 5)
+            int answerNumber = 0;
+            while (answerNumber < 5)
             {
-                string answer = string.Format("ANSWER" + "{0}", ++index2);
+                string answer = string.Format("ANSWER{0}", ++answerNumber);
                 string answerValue = table[answer].ToString().Trim();
                 if (answerValue == string.Empty)
                     break;
@@ -307,10 +306,10 @@ namespace ExamBook
 
             List list = new List();
             list.MarkerStyle = TextMarkerStyle.Decimal;
-            int index2 = 0;
-            while (index2 < 5)
+            int answerNumber = 0;
+            while (answerNumber < 5)
             {
-                string str = string.Format("ANSWER" + "{0}", ++index2);
+                string str = string.Format("ANSWER{0}", ++answerNumber);
                 string answerValue = table[str].ToString().Trim();
                 if (answerValue == string.Empty)
                     break;
@@ -318,12 +317,12 @@ namespace ExamBook
                 r1 = new Run(answerValue);
 
                 //Выделение цветом
-                if (index2 == int.Parse(table["RIGHT"].ToString()))
+                if (answerNumber == int.Parse(table["RIGHT"].ToString()))
                     r1.Foreground = Brushes.Green;
                 else
                     r1.Foreground = Brushes.Red;
 
-                if (answer != 0 && index2 == answer)
+                if (answer != 0 && answerNumber == answer)
                     r1.TextDecorations = TextDecorations.Underline;
 
                 list.ListItems.Add(new ListItem(new Paragraph(r1)));
@@ -394,7 +393,7 @@ namespace ExamBook
 
             while (index < 5)
             {
-                string str = string.Format("ANSWER" + "{0}", ++index);
+                string str = string.Format("ANSWER{0}", ++index);
                 string answerValue = record[str].ToString().Trim();
                 if (answerValue == string.Empty)
                     break;
@@ -425,7 +424,7 @@ namespace ExamBook
                         };
                 }
 
-                list.ListItems.Add(new ListItem((paragraph)));
+                list.ListItems.Add(new ListItem(paragraph));
                 listAnswersMSK.Add(paragraph);
             }
             
