@@ -65,13 +65,7 @@ namespace ADOX
         adColNullable = 2
     }
 
-    internal interface _Catalog
-    {
-        object ActiveConnection { get; set; }
-        Tables Tables { get; }
-    }
-
-    internal class Catalog : _Catalog
+    internal class Catalog
     {
         private readonly Tables tables;
 
@@ -149,12 +143,7 @@ namespace ADOX
         }
     }
 
-    internal interface _Table
-    {
-        string Name { get; set; }
-    }
-
-    internal class Table : _Table
+    internal class Table
     {
         private readonly Columns columns;
 

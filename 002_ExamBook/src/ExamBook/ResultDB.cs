@@ -100,20 +100,20 @@ namespace ExamBook
             try
             {
                 connection = new ConnectionClass();
-                ((_Connection)connection).Open(ConnectionString(), null, null, 0);
+                connection.Open(ConnectionString(), null, null, 0);
                 ADOX.Catalog cat = new ADOX.Catalog();
-                ((_Catalog)cat).ActiveConnection = (object)connection;
+                cat.ActiveConnection = connection;
                 foreach (string tName in TableNames)
                 {
-                    ((_Catalog)cat).Tables.Delete(tName);
+                    cat.Tables.Delete(tName);
                 }
-                ((_Catalog)cat).Tables.Delete(tableNamePDF);
+                cat.Tables.Delete(tableNamePDF);
             }
             catch { }
             finally
             {
-                if (connection != null && ((_Connection)connection).State != 0)
-                    ((_Connection)connection).Close();
+                if (connection != null && connection.State != 0)
+                    connection.Close();
             }
         }
         /// <summary>
@@ -123,9 +123,9 @@ namespace ExamBook
         public string AddTable()
         { 
             Connection connection = new ConnectionClass();
-            ((_Connection)connection).Open(ConnectionString(), null, null, 0);
+            connection.Open(ConnectionString(), null, null, 0);
             Catalog cat = new Catalog();
-            ((_Catalog)cat).ActiveConnection = (object)connection;
+            cat.ActiveConnection = connection;
             // The next name is the highest existing Test_ number plus one: with Test_2 and Test_7
             // present the new table is Test_8. Gaps are not reused.
             int num = 0;
@@ -134,13 +134,13 @@ namespace ExamBook
             List<string> tableNames = new List<string>();
 
             
-             for (int i = 0; i < ((_Catalog)cat).Tables.Count; i++)
+             for (int i = 0; i < cat.Tables.Count; i++)
             {
-                tableNames.Add(((_Table)((_Catalog)cat).Tables[i]).Name);
-                matches = reg.Matches(((_Table)((_Catalog)cat).Tables[i]).Name);
+                tableNames.Add(cat.Tables[i].Name);
+                matches = reg.Matches(cat.Tables[i].Name);
                 // Only the first run of digits counts and "Test_" may occur anywhere in the name;
                 // a run of digits too large for int makes int.Parse throw.
-                if (((_Table)((_Catalog)cat).Tables[i]).Name.IndexOf(firstName) != -1 && matches.Count > 0)
+                if (cat.Tables[i].Name.IndexOf(firstName) != -1 && matches.Count > 0)
                 {
                     int tNum = int.Parse(matches[0].Value);
                     num = tNum > num ? tNum : num;
@@ -153,7 +153,7 @@ namespace ExamBook
                 Table table = new Table();
                 table.ParentCatalog = cat;
                 table.Name = tableName;
-                ((_Catalog)cat).Tables.Append(table);
+                cat.Tables.Append(table);
 
                 string[] column = { "index_list", "card", "numbers_in_card", 
                     "user_answer", "right_answer", "font_weights", "num_sort", 
@@ -184,7 +184,7 @@ namespace ExamBook
                     table = new Table();
                     table.ParentCatalog = cat;
                     table.Name = "ResultsPDF";
-                    ((_Catalog)cat).Tables.Append(table);
+                    cat.Tables.Append(table);
 
                     column = new string[] { "themePDF", "countPDF", "totalPDF", "rightPDF" };
                     columnSize = new int[4];
@@ -213,7 +213,7 @@ namespace ExamBook
             }
             finally
             {
-                ((_Connection)connection).Close();
+                connection.Close();
             }
             return tableName;
 
@@ -227,26 +227,26 @@ namespace ExamBook
         {
             List<string> list = new List<string>();
             Connection connection = new ConnectionClass();
-            ((_Connection)connection).Open(ConnectionString(), null, null, 0);
+            connection.Open(ConnectionString(), null, null, 0);
             Catalog cat = new Catalog();
-            ((_Catalog)cat).ActiveConnection = (object)connection;
+            cat.ActiveConnection = connection;
 
             System.Text.RegularExpressions.Regex reg = new Regex(@"\d+");
             MatchCollection matches;
-            for (int i = 0; i < ((_Catalog)cat).Tables.Count; i++)
+            for (int i = 0; i < cat.Tables.Count; i++)
             {
-                matches = reg.Matches(((_Table)((_Catalog)cat).Tables[i]).Name);
+                matches = reg.Matches(cat.Tables[i].Name);
                 // Keeps the filter identical to AddTable so ComparerTableNames always finds a
                 // number in each name.
-                if (((_Table)((_Catalog)cat).Tables[i]).Name.IndexOf(firstName) != -1 && matches.Count > 0)
+                if (cat.Tables[i].Name.IndexOf(firstName) != -1 && matches.Count > 0)
                 {
-                    list.Add(((_Table)((_Catalog)cat).Tables[i]).Name);
+                    list.Add(cat.Tables[i].Name);
 
                 }
             }
             // Sorted by number rather than as text, so Test_10 comes after Test_9.
             list.Sort(new ComparerTableNames()); // Сортировка в порядке увеличения номера таблицы.
-            ((_Connection)connection).Close();
+            connection.Close();
             return list;
         }
 
