@@ -218,7 +218,7 @@ namespace CreatePdf
             // The leading space makes the first element empty, and the check below skips it. Each
             // group must be valid hex, or Int64.Parse throws a FormatException.
             string[] split = hex.Split(' ');
-            string InventarNumber = String.Empty;
+            string number = String.Empty;
 
             // Each group is added as a number, for example "00FF" + "0010" = 255 + 16 = 271. Four
             // hex digits are at most 65535 per group, so the sum stays small.
@@ -232,26 +232,26 @@ namespace CreatePdf
             }
             // The sum is reversed so that dots can be placed every three digits from the
             // right-hand end.
-            InventarNumber = ReverseString(sum.ToString());
+            number = ReverseString(sum.ToString());
 
             // A space goes in at index 0, then a dot at every fourth index. For example, 1234567
             // reverses to "7654321", becomes " 765.432.1", reverses back and trims to "1.234.567".
-            for (int i = 0; i < InventarNumber.Length; i++)
+            for (int i = 0; i < number.Length; i++)
             {
                 if (i == 0)
                 {
-                    InventarNumber = InventarNumber.Insert(i++, " ");
+                    number = number.Insert(i++, " ");
                 }
                 else if (i % 4 == 0)
                 {
-                    InventarNumber = InventarNumber.Insert(i++, ".");
+                    number = number.Insert(i++, ".");
                 }
             }
             // Reversing moves the marker space to the end, and Trim removes it.
-            InventarNumber = ReverseString(InventarNumber).Trim();
+            number = ReverseString(number).Trim();
 
 
-            return InventarNumber;
+            return number;
         }
 
         // Creates the Table in the MigraDoc document
