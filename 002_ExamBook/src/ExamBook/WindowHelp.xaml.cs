@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Documents;
 using System.Windows.Controls;
-using ExamBook;
 
 namespace ExamBook
 {
@@ -54,7 +53,6 @@ namespace ExamBook
             }
 
             System.Printing.PrintQueue printQueue = printDialog.PrintQueue;
-            System.Printing.PrintQueue pq = printDialog.PrintQueue;
             
             System.Windows.Xps.XpsDocumentWriter xpsdw =
                      System.Printing.PrintQueue.CreateXpsDocumentWriter(printQueue);
@@ -65,7 +63,7 @@ namespace ExamBook
 
             DocumentPaginator paginator = idpSource.DocumentPaginator;
 
-            Visual toPrint = this.AdjustFlowDocumentToPage(paginator, pq);
+            Visual toPrint = this.AdjustFlowDocumentToPage(paginator, printQueue);
 
             xpsdw.Write(toPrint);
         }
@@ -82,9 +80,9 @@ namespace ExamBook
             double marginTop = 96.0;
             double marginBottom = 96.0;
 
-            double width2 = width - marginLeft - marginRight;
-            double height2 = height - marginTop - marginBottom;
-            idp.PageSize = new System.Windows.Size(width2, height2);
+            double contentWidth = width - marginLeft - marginRight;
+            double contentHeight = height - marginTop - marginBottom;
+            idp.PageSize = new System.Windows.Size(contentWidth, contentHeight);
 
             var firstPage = idp.GetPage(0);
 

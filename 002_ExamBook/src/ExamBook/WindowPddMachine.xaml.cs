@@ -181,7 +181,7 @@ namespace ExamBook
         private void Refresh(FrameworkElement elem)
         {
             elem.Opacity = 0;
-            object obj = this.Dispatcher.Invoke(
+            this.Dispatcher.Invoke(
                new System.Windows.Threading.DispatcherOperationCallback(
                    (object par) => { return elem; }),
                System.Windows.Threading.DispatcherPriority.ApplicationIdle, Visibility.Visible);
