@@ -228,7 +228,7 @@ namespace WpfControlLibrary
             count = 0;
 
             // Валидация номера темы
-            string res = Array.Find(themes, lst => lst == (theme).ToString());
+            string res = Array.Find(themes, lst => lst == theme.ToString());
             if (res == null) return;
 
             this.categor = categor;
