@@ -1838,7 +1838,7 @@ namespace ExamBook
             }   
             
             // Отображение окна с файлом pdf
-            ExamBook.Code.FormsPdfViewer frmPdfViewer = new FormsPdfViewer();
+            FormsPdfViewer frmPdfViewer = new FormsPdfViewer();
             frmPdfViewer.FileName = path;
             frmPdfViewer.Load += (sender1, e1) =>
                 {
@@ -1906,7 +1906,7 @@ namespace ExamBook
             {
                 return;
             }
-            ExamBook.Code.FormsPdfViewer frmPdfViewer = new FormsPdfViewer();
+            FormsPdfViewer frmPdfViewer = new FormsPdfViewer();
             frmPdfViewer.Load += (sender1, e1) =>
                 {
                     frmPdfViewer.acrobat.Navigate(new Uri(path), false);
